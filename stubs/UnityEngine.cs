@@ -373,6 +373,7 @@ namespace UnityEngine {
 			Time.time = Time.deltaTime = Time.fixedTime = 0;
 			Time.timeScale = 1;
 			Input.acceleration = new Vector3(0, 0, 0);
+			// No key pressed, none down.
 			Input.NextFrame();
 			Input.NextFrame();
 		}
