@@ -128,9 +128,14 @@ public class GameManager : MonoBehaviour {
 	// Save/load
 	public void Save() {
 		BinaryFormatter bf = new BinaryFormatter();
-		FileStream file = File.Create(Application.persistentDataPath + path);
-		bf.Serialize(file, datapool);
-		file.Close();
+		// Written to a temporary file first, so a failed write leaves the last save whole.
+		FileStream file = File.Create(Application.persistentDataPath + path + ".tmp");
+		try {
+			bf.Serialize(file, datapool);
+		} finally {
+			file.Close();
+		}
+		File.Move(Application.persistentDataPath + path + ".tmp", Application.persistentDataPath + path, true);
 		Debug.Log("Game saved.");
 	}
 	
@@ -140,8 +145,15 @@ public class GameManager : MonoBehaviour {
 		
 			BinaryFormatter bf = new BinaryFormatter();
 			FileStream file = File.Open(Application.persistentDataPath + path, FileMode.Open);
-			datapool = (PlayerData)bf.Deserialize(file);
-			file.Close();
+			try {
+				datapool = (PlayerData)bf.Deserialize(file);
+			} catch (System.Exception e) {
+				// A corrupt or incompatible save file starts new PlayerData.
+				Debug.Log("Data file unreadable: " + e.Message);
+				datapool = new PlayerData();
+			} finally {
+				file.Close();
+			}
 
 			if (datapool.slides.Length == 5) {
 				Debug.Log ("Amount of IOslides increased.");

@@ -28,6 +28,7 @@ public class UICountdown : MonoBehaviour {
 					GetComponent<Text>().text = "" + (i + 1);
 					Color c = GetComponent<Text>().color;
 					c.r = 0.8f + (f)*0.1f;
+					GetComponent<Text>().color = c;
 
 				} else {
 					GetComponent<Text>().text = "";

@@ -38,9 +38,8 @@ public class UIMissionControl : MonoBehaviour {
 	}
 
 	public int amountOfMissionBlocks() {
-		// Integer division plus one: 12 slides → 3 blocks. With 10 slides the third block has only
-		// hidden buttons.
-		return gameManager.HowManySlidesDoesTheGameHave()/5+1;
+		// Rounded up: 12 slides → 3 blocks, 10 slides → 2 blocks.
+		return (gameManager.HowManySlidesDoesTheGameHave()+4)/5;
 	}
 
 	public void Browse(bool direction) {

@@ -245,6 +245,12 @@ public class GameTests {
 		Assert.Equal(1000, Game.datapool.slides.Length);
 		Assert.Equal(3, Game.datapool.slides[4].stars);
 		Assert.Equal(0, Game.datapool.slides[999].stars);
+
+		// A corrupt save file starts with no stars.
+		File.WriteAllText(Application.persistentDataPath + "/Waterslide2.dat", "not a save");
+		NewStart();
+		Assert.True(Active("Canvas/Start"));
+		Assert.Equal(0, Game.datapool.slides[4].stars);
 	}
 
 	[Theory]
