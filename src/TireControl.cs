@@ -258,13 +258,12 @@ public class TireControl : MonoBehaviour {
 			float xOver = 0;
 
 			// Past ±0.8 the tyre is pushed back in proportion to how far into the 0.8–1.9 band it
-			// is. For example, 1.35 gives xOver 0.5. The -0.8 literal below must stay equal to
-			// -XPOSMAX1.
+			// is. For example, 1.35 gives xOver 0.5.
 			if (xPosition > XPOSMAX1) {
 				xOver = (xPosition - XPOSMAX1) / (XPOSMAX2 - XPOSMAX1);
 				direction = direction - xOver*1f;
 			}
-			if (xPosition < -0.8f) {
+			if (xPosition < -XPOSMAX1) {
 				xOver = (xPosition + XPOSMAX1) / (XPOSMAX2 -XPOSMAX1);
 				direction = direction - xOver*1f;
 			}
@@ -275,7 +274,7 @@ public class TireControl : MonoBehaviour {
 
 			}
 
-			if (xPosition < -1.9f && direction < 0) {
+			if (xPosition < -XPOSMAX2 && direction < 0) {
 				direction = 0;
 
 			}
@@ -298,8 +297,8 @@ public class TireControl : MonoBehaviour {
 			if (xPositionReal > XPOSMAX1) {
 				xPositionReal = XPOSMAX1 + (xPositionReal - XPOSMAX1)*0.5f;
 			}
-			if (xPositionReal < -0.8f) {
-				xPositionReal = -0.8f + (xPositionReal + XPOSMAX1)*0.5f;
+			if (xPositionReal < -XPOSMAX1) {
+				xPositionReal = -XPOSMAX1 + (xPositionReal + XPOSMAX1)*0.5f;
 			}
 			// Lifted 0.2 plus up to 0.25 as the tyre rides up the wall. The sideways axis is
 			// tangent × up.
