@@ -178,7 +178,7 @@ public class TireControl : MonoBehaviour {
 			zSpeed = zSpeed + zSpeedShould * 0.02f;
 			// Applies every fixed step while inside a SlowDown trigger, so speed drops 20% per
 			// step down to the floor of 3.
-			if (slowDown) zSpeed = zSpeed * XPOSMAX1;
+			if (slowDown) zSpeed = zSpeed * 0.8f;
 			if (zSpeed < 3) {
 				zSpeed = 3;
 			}
